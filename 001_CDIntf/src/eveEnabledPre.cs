@@ -1,0 +1,7 @@
+namespace CDIntf
+{
+    /// <summary>
+    /// Callback with no arguments for the enabled stage of a job.
+    /// </summary>
+    public delegate void eveEnabledPre();
+}

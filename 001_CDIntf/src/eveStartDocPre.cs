@@ -1,0 +1,7 @@
+namespace CDIntf
+{
+    /// <summary>
+    /// Callback with no arguments for the stage before start of document.
+    /// </summary>
+    public delegate void eveStartDocPre();
+}
