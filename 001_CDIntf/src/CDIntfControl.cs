@@ -274,7 +274,15 @@ namespace CDIntf
                 // Sending an empty class name detaches the driver from the window before that
                 // window is destroyed.
                 CDintfDll.SendMessagesTo(hintf, "");
-                eventMonitor.DestroyHandle();
+                try
+                {
+                    eventMonitor.DestroyHandle();
+                }
+                catch (InvalidCastException)
+                {
+                    // Mono's DestroyHandle fails on a window that is not a control's.
+                    eventMonitor.ReleaseHandle();
+                }
                 eventMonitor = null;
             }
             return true;
@@ -312,6 +320,7 @@ namespace CDIntf
                 // which is how the driver and this window agree on the message number.
                 nEvent = RegisterWindowMessage("PDF Driver Event");
                 CreateParams cp = new CreateParams();
+                cp.Caption = "";
                 // A default CreateParams makes a plain hidden window whose only job is to receive
                 // the driver's messages.
                 CreateHandle(cp);
