@@ -179,6 +179,7 @@ typedef struct doc {
     char **fonts;
     int nfonts;
     unsigned print_options;
+    char *path;
     struct doc *next;
 } doc_t;
 
@@ -302,6 +303,7 @@ static void doc_free(doc_t *d)
     for (int i = 0; i < d->nfonts; i++)
         free(d->fonts[i]);
     free(d->fonts);
+    free(d->path);
     free(d);
 }
 
@@ -1039,7 +1041,8 @@ static int run_job(handle_t *h, doc_t *src, int first, int last, int copies, con
     } else {
         const char *dot = strrchr(input, '.'), *slash = strrchr(input, '/');
         int stem = dot != NULL && (slash == NULL || dot > slash) ? (int)(dot - input) : (int)strlen(input);
-        if (asprintf(&output, "%.*s.pdf", stem, input) < 0)
+        /* a PDF printed again goes beside itself rather than over itself */
+        if (asprintf(&output, "%.*s%s.pdf", stem, input, strcmp(input + stem, ".pdf") == 0 ? "-printed" : "") < 0)
             return -1;
     }
     doc_t *d = doc_new();
@@ -1360,6 +1363,7 @@ static int open_into(void **handle, const char *file, const char *password, unsi
     if (d == NULL)
         return -1;
     d->print_options = options;
+    d->path = text_copy(file);
     d->next = open_docs;
     open_docs = d;
     *handle = d;
@@ -1822,7 +1826,7 @@ int DocPrintW(void *h, const wchar16 *printer, int start, int end, int copies)
     handle_t *x = connect_printer(name);
     if (x == NULL)
         return -1;
-    int printed = run_job(x, d, start, end >= start && end <= d->npages ? end : d->npages, copies > 0 ? copies : 1, "document.pdf", d->print_options);
+    int printed = run_job(x, d, start, end >= start && end <= d->npages ? end : d->npages, copies > 0 ? copies : 1, d->path, d->print_options);
     DriverEnd(x);
     return printed;
 }
