@@ -1245,24 +1245,55 @@ int SendMailW(const wchar16 *to, const wchar16 *cc, const wchar16 *bcc, const wc
     return result;
 }
 
-/* Reads an SMTP reply and gives its code. */
-static int smtp_reply(FILE *in)
+/* Reads an SMTP reply and gives its code. A signal of the runtime's may interrupt a call: retry. */
+static int smtp_reply(int fd)
 {
     char line[1024];
-    while (fgets(line, sizeof line, in) != NULL)
-        if (strlen(line) < 4 || line[3] != '-')
+    size_t n = 0;
+    for (;;) {
+        char c;
+        ssize_t got = recv(fd, &c, 1, 0);
+        if (got < 0 && errno == EINTR)
+            continue;
+        if (got <= 0)
+            return 0;
+        if (c != '\n') {
+            if (n < sizeof line - 1)
+                line[n++] = c;
+            continue;
+        }
+        line[n] = 0;
+        if (n < 4 || line[3] != '-')
             return atoi(line);
+        n = 0;
+    }
+}
+
+static int send_all(int fd, const char *data, size_t length)
+{
+    while (length > 0) {
+        ssize_t sent = send(fd, data, length, MSG_NOSIGNAL);
+        if (sent < 0 && errno == EINTR)
+            continue;
+        if (sent <= 0)
+            return -1;
+        data += sent;
+        length -= (size_t)sent;
+    }
     return 0;
 }
 
-static int smtp(FILE *in, FILE *out, int expected, const char *format, ...)
+static int smtp(int fd, int expected, const char *format, ...)
 {
+    char *command;
     va_list args;
     va_start(args, format);
-    vfprintf(out, format, args);
+    int length = vasprintf(&command, format, args);
     va_end(args);
-    fflush(out);
-    int code = smtp_reply(in);
+    if (length < 0)
+        return -1;
+    int code = send_all(fd, command, (size_t)length) == 0 ? smtp_reply(fd) : 0;
+    free(command);
     return code / 100 == expected ? 0 : fail(-1, "the SMTP server refused (%d) after %.*s", code, (int)strcspn(format, " \r"), format);
 }
 
@@ -1294,12 +1325,11 @@ int SendSmtpMailW(const wchar16 *host, int64_t port, const wchar16 *from, const 
     }
     struct timeval timeout = { 10, 0 };
     setsockopt(fd, SOL_SOCKET, SO_RCVTIMEO, &timeout, sizeof timeout);
-    FILE *in = fdopen(fd, "r"), *out = fdopen(dup(fd), "w");
-    int result = smtp_reply(in) / 100 == 2 ? 0 : fail(-1, "the SMTP server %s:%s did not greet", h, service);
+    int result = smtp_reply(fd) / 100 == 2 ? 0 : fail(-1, "the SMTP server %s:%s did not greet", h, service);
     if (result == 0)
-        result = smtp(in, out, 2, "HELO localhost\r\n");
+        result = smtp(fd, 2, "HELO localhost\r\n");
     if (result == 0)
-        result = smtp(in, out, 2, "MAIL FROM:<%s>\r\n", f);
+        result = smtp(fd, 2, "MAIL FROM:<%s>\r\n", f);
     char *recipients;
     if (asprintf(&recipients, "%s;%s;%s", t, c, b) < 0)
         recipients = NULL;
@@ -1308,12 +1338,15 @@ int SendSmtpMailW(const wchar16 *host, int64_t port, const wchar16 *from, const 
         while (*r == ' ')
             r++;
         if (*r)
-            result = smtp(in, out, 2, "RCPT TO:<%s>\r\n", r);
+            result = smtp(fd, 2, "RCPT TO:<%s>\r\n", r);
     }
     free(recipients);
     if (result == 0)
-        result = smtp(in, out, 3, "DATA\r\n");
+        result = smtp(fd, 3, "DATA\r\n");
     if (result == 0) {
+        char *data;
+        size_t length;
+        FILE *out = open_memstream(&data, &length);
         for (char *line = text; *line;) {
             size_t n = strcspn(line, "\n");
             fprintf(out, "%s%.*s", *line == '.' ? "." : "", (int)n, line);
@@ -1321,12 +1354,12 @@ int SendSmtpMailW(const wchar16 *host, int64_t port, const wchar16 *from, const 
             if (*line)
                 fputc(*line++, out);
         }
-        result = smtp(in, out, 2, ".\r\n");
+        fclose(out);
+        result = send_all(fd, data, length) == 0 ? smtp(fd, 2, ".\r\n") : fail(-1, "the SMTP server %s:%s closed the connection", h, service);
+        free(data);
     }
-    fprintf(out, "QUIT\r\n");
-    fflush(out);
-    fclose(out);
-    fclose(in);
+    send_all(fd, "QUIT\r\n", 6);
+    close(fd);
     free(text);
     return result;
 }
