@@ -1897,17 +1897,26 @@ static char *tabbed(const char *line)
     return out;
 }
 
-int DocConvertToRTFW(void *h, const wchar16 *file, unsigned options, int use_tab)
+/* The open document and its export file, opened for writing; NULL on failure. */
+static FILE *export_file(void *h, const char *path, doc_t **d)
 {
-    doc_t *d = D(h);
-    const char *path = U(file);
-    if (d == NULL)
-        return -1;
-    if (options > 4)
-        return fail(-1, "the RTF export option %u is not known", options);
+    if ((*d = D(h)) == NULL)
+        return NULL;
     FILE *f = fopen(path, "wb");
     if (f == NULL)
-        return fail(-1, "cannot write the file %s", path);
+        fail(0, "cannot write the file %s", path);
+    return f;
+}
+
+int DocConvertToRTFW(void *h, const wchar16 *file, unsigned options, int use_tab)
+{
+    const char *path = U(file);
+    doc_t *d;
+    if (options > 4)
+        return fail(-1, "the RTF export option %u is not known", options);
+    FILE *f = export_file(h, path, &d);
+    if (f == NULL)
+        return -1;
     if (options <= 2)
         fprintf(f, "{\\rtf1\\ansi\\deff0{\\fonttbl{\\f0\\fmodern Courier;}}\\f0\\fs20\n");
     else if (options == 3)
@@ -1982,13 +1991,11 @@ int DocConvertToHTMLW(void *h, const wchar16 *file, unsigned options)
 
 int DocConvertToEXCELW(void *h, const wchar16 *file, unsigned options)
 {
-    doc_t *d = D(h);
     const char *path = U(file);
-    if (d == NULL)
-        return -1;
-    FILE *f = fopen(path, "wb");
+    doc_t *d;
+    FILE *f = export_file(h, path, &d);
     if (f == NULL)
-        return fail(-1, "cannot write the file %s", path);
+        return -1;
     int sheets = options & 1 ? d->npages : 1;
     fprintf(f, "<?xml version=\"1.0\" encoding=\"UTF-8\"?>\n<?mso-application progid=\"Excel.Sheet\"?>\n"
                "<Workbook xmlns=\"urn:schemas-microsoft-com:office:spreadsheet\" xmlns:ss=\"urn:schemas-microsoft-com:office:spreadsheet\">\n");
@@ -2045,13 +2052,11 @@ static void zip_entry(FILE *f, FILE *dir, int *entries, const char *name, const 
 
 int DocConvertToXPSW(void *h, const wchar16 *file, unsigned level)
 {
-    doc_t *d = D(h);
     const char *path = U(file);
-    if (d == NULL)
-        return -1;
-    FILE *f = fopen(path, "wb");
+    doc_t *d;
+    FILE *f = export_file(h, path, &d);
     if (f == NULL)
-        return fail(-1, "cannot write the file %s", path);
+        return -1;
     char *directory, *pages, *text;
     size_t directory_size, pages_size;
     FILE *dir = open_memstream(&directory, &directory_size), *list = open_memstream(&pages, &pages_size);
