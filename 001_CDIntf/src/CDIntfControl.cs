@@ -320,9 +320,9 @@ namespace CDIntf
                 // which is how the driver and this window agree on the message number.
                 nEvent = RegisterWindowMessage("PDF Driver Event");
                 CreateParams cp = new CreateParams();
-                cp.Caption = "";
                 // A default CreateParams makes a plain hidden window whose only job is to receive
-                // the driver's messages.
+                // the driver's messages. Mono's CreateHandle throws on a null caption.
+                cp.Caption = "";
                 CreateHandle(cp);
                 
                 /*  findout the windows class name of that 
