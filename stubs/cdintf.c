@@ -2105,14 +2105,21 @@ int DocConvertToXPSW(void *h, const wchar16 *file, unsigned level)
     return fclose(f) == 0 ? 0 : fail(-1, "cannot write the file %s", path);
 }
 
-int DocConvertToJPEGW(void *h, const wchar16 *file, unsigned resolution, unsigned level)
+/* The open document for an export to page images, where the resolution is one they can have. */
+static doc_t *image_export(void *h, unsigned resolution)
 {
     doc_t *d = D(h);
+    if (d != NULL && (resolution == 0 || resolution > 2400))
+        return fail(0, "the resolution %u is not supported", resolution), NULL;
+    return d;
+}
+
+int DocConvertToJPEGW(void *h, const wchar16 *file, unsigned resolution, unsigned level)
+{
     const char *path = U(file);
+    doc_t *d = image_export(h, resolution);
     if (d == NULL)
         return -1;
-    if (resolution == 0 || resolution > 2400)
-        return fail(-1, "the resolution %u is not supported", resolution);
     int width = (int)(PAGE_WIDTH * resolution / 72), height = (int)(PAGE_HEIGHT * resolution / 72);
     unsigned char *row = memset(malloc((size_t)width), 255, (size_t)width);
     for (int i = 1; i <= d->npages; i++) {
@@ -2149,12 +2156,10 @@ int DocConvertToJPEGW(void *h, const wchar16 *file, unsigned resolution, unsigne
 
 int DocConvertToTIFFW(void *h, const wchar16 *file, unsigned resolution, unsigned options)
 {
-    doc_t *d = D(h);
     const char *path = U(file);
+    doc_t *d = image_export(h, resolution);
     if (d == NULL)
         return -1;
-    if (resolution == 0 || resolution > 2400)
-        return fail(-1, "the resolution %u is not supported", resolution);
     TIFF *t = TIFFOpen(path, "w");
     if (t == NULL)
         return fail(-1, "cannot write the file %s", path);
