@@ -1155,9 +1155,9 @@ static int add_dc_record(void *dc, const char *kind, const char *text, int a, in
     return write_job(job);
 }
 
-int SetHyperLinkW(void *dc, const char *url) { return add_dc_record(dc, "link", url, 0, 0); }
-int SetLayerW(void *dc, const char *layer) { return add_dc_record(dc, "layer", layer, 0, 0); }
-int SetMarkedContentW(void *dc, const char *content) { return add_dc_record(dc, "marked", content, 0, 0); }
+int SetHyperLinkW(void *dc, const wchar16 *url) { return add_dc_record(dc, "link", U(url), 0, 0); }
+int SetLayerW(void *dc, const wchar16 *layer) { return add_dc_record(dc, "layer", U(layer), 0, 0); }
+int SetMarkedContentW(void *dc, const wchar16 *content) { return add_dc_record(dc, "marked", U(content), 0, 0); }
 
 int SetAlphaLevel(void *dc, int stroke, int fill)
 {
@@ -1503,8 +1503,8 @@ static int encrypt(void *h, int bits, const char *owner, const char *user, int p
 }
 
 int DocEncryptW(void *h, const wchar16 *owner, const wchar16 *user, int permissions) { return encrypt(h, 40, U(owner), U(user), permissions); }
-int DocEncrypt128W(void *h, const char *owner, const char *user, int permissions) { return encrypt(h, 128, owner, user, permissions); }
-int DocEncrypt256W(void *h, const char *owner, const char *user, int permissions) { return encrypt(h, 256, owner, user, permissions); }
+int DocEncrypt128W(void *h, const wchar16 *owner, const wchar16 *user, int permissions) { return encrypt(h, 128, U(owner), U(user), permissions); }
+int DocEncrypt256W(void *h, const wchar16 *owner, const wchar16 *user, int permissions) { return encrypt(h, 256, U(owner), U(user), permissions); }
 
 static int set_flag(void *h, const char *kind, int value)
 {
@@ -1583,7 +1583,7 @@ int DocSetHyperLinkInternal(void *h, int page, int x0, int y0, int x1, int y1, i
     return 0;
 }
 
-int DocAutoBookmarksW(void *h, int levels, const char *fonts, int start)
+int DocAutoBookmarksW(void *h, int levels, const wchar16 *fonts, int start)
 {
     (void)levels;
     (void)fonts;

@@ -51,7 +51,7 @@ unsigned int RegisterWindowMessage(const char *name)
     return 0xC000 + (unsigned int)XInternAtom(display, name, False);
 }
 
-/* The engine stand-in turns this name back into the window: see window_of_class in cdintf.c. */
+/* The engine stand-in turns this name back into the window: see post_event in cdintf.c. */
 int GetClassName(void *window, char *buffer, int size)
 {
     if (buffer == NULL || size <= 0)

@@ -275,6 +275,8 @@ namespace Tests
                 string written = File.ReadAllText(output);
                 Assert.Contains("Child", written);
                 Assert.Contains("http://example.invalid/", written);
+                Assert.Contains("Layer", written);
+                Assert.Contains("Marked", written);
                 Assert.True(document.Open(output, null));
                 Assert.True(document.SplitXY(Path.Combine(folder, "part-"), 0, 0));
                 Assert.True(File.Exists(Path.Combine(folder, "part-Marked.pdf")));

@@ -141,17 +141,17 @@ namespace CDIntfNet
         delegate int SetBookmark_t(IntPtr hDC, int Parent, String Title);
         public SetBookmark_t SetBookmark;
 
-        [UnmanagedFunctionPointer(CallingConvention.Winapi)]
+        [UnmanagedFunctionPointer(CallingConvention.Winapi, CharSet = CharSet.Unicode)]
         public
         delegate int SetHyperLink_t(IntPtr hDC, String Url);
         public SetHyperLink_t SetHyperLink;
 
-        [UnmanagedFunctionPointer(CallingConvention.Winapi)]
+        [UnmanagedFunctionPointer(CallingConvention.Winapi, CharSet = CharSet.Unicode)]
         public
         delegate int SetLayer_t(IntPtr hDC, String LayerInfo);
         public SetLayer_t SetLayer;
 
-        [UnmanagedFunctionPointer(CallingConvention.Winapi)]
+        [UnmanagedFunctionPointer(CallingConvention.Winapi, CharSet = CharSet.Unicode)]
         public
         delegate int SetMarkedContent_t(IntPtr hDC, String MarkedContent);
         public SetMarkedContent_t SetMarkedContent;
@@ -205,12 +205,12 @@ namespace CDIntfNet
         delegate int DocEncrypt_t(IntPtr hDoc, String OwnerPassword, String UserPassword, int Permissions);
         public DocEncrypt_t DocEncrypt;
 
-        [UnmanagedFunctionPointer(CallingConvention.Winapi)]
+        [UnmanagedFunctionPointer(CallingConvention.Winapi, CharSet = CharSet.Unicode)]
         public
         delegate int DocEncrypt128_t(IntPtr hDoc, String OwnerPassword, String UserPassword, int Permissions);
         public DocEncrypt128_t DocEncrypt128;
 
-        [UnmanagedFunctionPointer(CallingConvention.Winapi)]
+        [UnmanagedFunctionPointer(CallingConvention.Winapi, CharSet = CharSet.Unicode)]
         public
         delegate int DocEncrypt256_t(IntPtr hDoc, String OwnerPassword, String UserPassword, int Permissions);
         public DocEncrypt256_t DocEncrypt256;
@@ -322,7 +322,7 @@ namespace CDIntfNet
         delegate int DocAutoHyperLinks_t(IntPtr hDoc, String Prefix);
         public DocAutoHyperLinks_t DocAutoHyperLinks;
 
-        [UnmanagedFunctionPointer(CallingConvention.Winapi)]
+        [UnmanagedFunctionPointer(CallingConvention.Winapi, CharSet = CharSet.Unicode)]
         public
         delegate int DocAutoBookmarks_t(IntPtr hDoc, int Levels, String Font, int StartPage);
         public DocAutoBookmarks_t DocAutoBookmarks;
