@@ -162,8 +162,9 @@ namespace Tests
                 Assert.False(document.OpenForPrinting(first, "wrong", 0));
                 foreach (string name in saved)
                 {
-                    Assert.True(document.Open(Path.Combine(folder, name), "user"));
-                    Assert.True(document.OpenForPrinting(Path.Combine(folder, name), "owner", 0));
+                    string path = Path.Combine(folder, name);
+                    Assert.True(document.Open(path, "user"));
+                    Assert.True(document.OpenForPrinting(path, "owner", 0));
                 }
             }
         }
@@ -176,8 +177,9 @@ namespace Tests
                 Assert.True(document.Linearize());
                 document.Optimize(2);
                 Assert.True(document.Save(Path.Combine(folder, "web.pdf")));
-                Assert.Contains("linearized", Out(Path.Combine(folder, "web.pdf")));
-                Assert.Contains("%CDR optimize 0 2 ", Out(Path.Combine(folder, "web.pdf")));
+                string saved = Out(Path.Combine(folder, "web.pdf"));
+                Assert.Contains("linearized", saved);
+                Assert.Contains("%CDR optimize 0 2 ", saved);
             }
         }
 
