@@ -57,6 +57,7 @@ namespace Tests
         {
             using (var printer = new CDIntfControl())
             {
+                Assert.NotNull(printer.GetLastErrorMsg());
                 Assert.True(printer.PDFDriverInit(StandIn.Printer));
                 Assert.True(printer.DriverEnd());
                 Assert.False(printer.DriverInit("No Such Printer"));
@@ -278,7 +279,7 @@ namespace Tests
         {
             string folder = StandIn.NewFolder();
             string attachment = TextFile(folder, "attached text");
-            using (var printer = Connect())
+            using (var printer = new CDIntfControl())
             {
                 int before = Directory.GetFiles(StandIn.MailFolder).Length;
                 Assert.Equal(0, printer.SendMail("to@example.invalid", "cc@example.invalid", "", "Report", "Body text", attachment, 0));
@@ -318,7 +319,7 @@ namespace Tests
                 }
                 return said.ToString();
             });
-            using (var printer = Connect())
+            using (var printer = new CDIntfControl())
             {
                 Assert.Equal(0, printer.SendSmtpMail("127.0.0.1", port, "from@example.invalid", "to@example.invalid",
                     "cc@example.invalid", "", "Report", "Body text", ""));

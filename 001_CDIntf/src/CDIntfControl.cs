@@ -481,6 +481,7 @@ namespace CDIntf
             {
                 // Error text is limited to the 1024-character buffer. This needs only a loaded
                 // library, not a driver handle.
+                EnsureCDIntfIsLoaded();
                 buf = new StringBuilder(1024);
                 CDintfDll.GetLastErrorMsg(buf, buf.Capacity);
                 return buf.ToString();
@@ -834,7 +835,8 @@ namespace CDIntf
         //---------------------------------
         public int SendMail(string to, string cc, string bcc, string subject, string message, string filenames, int options)
         {
-            // The mail calls need neither a driver handle nor a loaded-library check.
+            // The mail calls need no driver handle, only the loaded library.
+            EnsureCDIntfIsLoaded();
             return CDintfDll.SendMail(to, cc, bcc, subject, message, filenames, options); 
         }
 
@@ -843,6 +845,7 @@ namespace CDIntf
         //---------------------------------
         public int SendSmtpMail(string hostname, long port, string from, string to, string cc, string bcc, string subject, string message, string filenames)
         {
+            EnsureCDIntfIsLoaded();
             return CDintfDll.SendSmtpMail(hostname, port, from, to, cc, bcc, subject, message, filenames); 
         }
 
