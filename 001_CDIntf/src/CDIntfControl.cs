@@ -862,6 +862,11 @@ namespace CDIntf
 					CaptureEvents(false);
 				}
 				DriverEnd();
+				if (CDintfDll != null)
+				{
+					CDintfDll.Dispose();
+					CDintfDll = null;
+				}
 			}
 			base.Dispose(disposing);
 		}
