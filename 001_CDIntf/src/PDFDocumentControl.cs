@@ -72,6 +72,8 @@ namespace CDIntf
         public bool Open(string Filename, string Password)
         {
 			EnsureCDIntfIsLoaded();
+            // Any document already open is closed first, so its handle is not lost.
+            Close();
 
             // The native layer reports failure as a negative result; zero and positive values
             // count as success.
