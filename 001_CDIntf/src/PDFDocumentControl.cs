@@ -471,16 +471,16 @@ namespace CDIntf
 		}
 		// A value of 0 (acJpegExportOptionsDefault) is replaced with the Medium preset before the
 		// value is split.
-		if (JpegOptions == 0)
+		if (JpegOptions == acJpegExportOptions.acJpegExportOptionsDefault)
 		{
 			JpegOptions = acJpegExportOptions.acJpegExportOptionsMedium;
 		}
-		// Each option packs one value in the low 16 bits and another in the high 16 bits. For
-		// Medium, 7|(300<<16) gives g = 7 and out_d = 300.
-		uint g = (uint)(JpegOptions) & 0xFFFF;
-		uint out_d = (uint)(JpegOptions)>>16;
+		// Each option packs the level in the low 16 bits and the resolution in the high 16 bits.
+		// For Medium, 7|(300<<16) gives Level = 7 and Resolution = 300.
+		uint Level = (uint)(JpegOptions) & 0xFFFF;
+		uint Resolution = (uint)(JpegOptions)>>16;
 		
-		if (CDintfDll.DocConvertToJPEG(hDoc, FileName, out_d, g) < 0)
+		if (CDintfDll.DocConvertToJPEG(hDoc, FileName, Resolution, Level) < 0)
 		{
 			return false;
 		}
