@@ -329,17 +329,17 @@ namespace CDIntfNet
 
         [UnmanagedFunctionPointer(CallingConvention.Winapi)]
         public
-        delegate int DocSetHyperLinkInternal_t(IntPtr hdhDoc, int PageNumber, int xStart, int yStart, int xEnd, int yEnd, int DestPageNumber, int DestX, int DestY);
+        delegate int DocSetHyperLinkInternal_t(IntPtr hDoc, int PageNumber, int xStart, int yStart, int xEnd, int yEnd, int DestPageNumber, int DestX, int DestY);
         public DocSetHyperLinkInternal_t DocSetHyperLinkInternal;
 
         [UnmanagedFunctionPointer(CallingConvention.Winapi, CharSet = CharSet.Unicode)]
         public
-        delegate int DocSetHyperLinkURL_t(IntPtr hdhDoc, int PageNumber, int xStart, int yStart, int xEnd, int yEnd, String URL);
+        delegate int DocSetHyperLinkURL_t(IntPtr hDoc, int PageNumber, int xStart, int yStart, int xEnd, int yEnd, String URL);
         public DocSetHyperLinkURL_t DocSetHyperLinkURL;
 
         [UnmanagedFunctionPointer(CallingConvention.Winapi, CharSet = CharSet.Unicode)]
         public
-        delegate int DocSetMarkedContent_t(IntPtr hdhDoc, int PageNumber, int xStart, int yStart, int xEnd, int yEnd, String Attributes);
+        delegate int DocSetMarkedContent_t(IntPtr hDoc, int PageNumber, int xStart, int yStart, int xEnd, int yEnd, String Attributes);
         public DocSetMarkedContent_t DocSetMarkedContent;
 
         [UnmanagedFunctionPointer(CallingConvention.Winapi, CharSet = CharSet.Unicode)]
