@@ -17,7 +17,7 @@ namespace CDIntf
 		/// Bit in the driver's "options" value that tells it to broadcast printing events;
 		/// CaptureEvents sets and clears only this bit.
 		/// </summary>
-		private const uint BroadcastMessages	= 0x00000020;
+		private const uint BroadcastMessages	= (uint)acFileNameOptions.acBroadcastMessages;
 
 		protected CDIntfNet.CDIntfDll CDintfDll;
 		private IntPtr hintf;
@@ -352,7 +352,7 @@ namespace CDIntf
                     int EventValue =  ((int)aMessage.WParam >> 16);
                     // LParam is handed to subscribers as a raw pointer; this class never reads or
                     // frees the string it points to.
-                    IntPtr EventStr = (IntPtr)aMessage.LParam;
+                    IntPtr EventStr = aMessage.LParam;
 
                     switch(PrinterEvent)
                     {
